@@ -247,18 +247,19 @@ namespace CamTile
             if (camMute.CurrentState == ON)
             {
                 camMuteText = nls["IDS_SHOWCAM_TEXT"];
-                CamMuteBackImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"res\red.png", UriKind.Relative));
+                CamMuteBackImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/CamTile;component/res/red.png", UriKind.Relative));
             }
             else if (camMute.CurrentState == OFF)
             {
                 camMuteText = nls["IDS_HIDECAM_TEXT"];
-                CamMuteBackImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"res\blue.png", UriKind.Relative));
+                CamMuteBackImg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/CamTile;component/res/blue.png", UriKind.Relative));
             }
             else
             {
                 // A state that is neither ON nor OFF disables the toggle.
                 CamMute.IsEnabled = false;
             }
+            CamMuteText.Text = camMuteText;
         }
 
         /// <summary>
