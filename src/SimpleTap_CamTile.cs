@@ -74,7 +74,6 @@ namespace CamTile
         /// </summary>
         private void ReadyCamera()
         {
-            camWorker.RunWorkerAsync();
             camWorker.DoWork += new DoWorkEventHandler(CamWorker_DoWork);
             if (workEventHandler == null)
             {
@@ -83,6 +82,7 @@ namespace CamTile
             camWorker.DoWork += workEventHandler;
             // CancelAsync in HideUI throws InvalidOperationException unless this is true.
             camWorker.WorkerSupportsCancellation = true;
+            camWorker.RunWorkerAsync();
             this.StartCamera(CamBitmap.GetIns().GetRegWidth(), CamBitmap.GetIns().GetRegHeight());
         }
 
