@@ -407,7 +407,7 @@ namespace CamTile
                     {
                         setSwitchLeft();
                     }
-                    else if (relativePoint.X > this.CamModeImg.ActualWidth / 3 && relativePoint.X < this.CamModeImg.ActualWidth * 2 / 3)
+                    else if (relativePoint.X >= this.CamModeImg.ActualWidth / 3 && relativePoint.X < this.CamModeImg.ActualWidth * 2 / 3)
                     {
                         setSwitchCenter();
                     }
