@@ -451,8 +451,8 @@ namespace CamTile
                 // Initialize bitmap and video memory
                 if (!CamBitmap.GetIns().CreateMemory())
                 {
-                    // HideUI checks this flag before cancelling the worker and stopping the
-                    // camera.
+                    // Without memory the camera is not started, and HideUI checks this flag
+                    // before cancelling the worker and stopping the camera.
                     this.isCamera = false;
                 }
 
@@ -470,7 +470,10 @@ namespace CamTile
                     CamMutePanel.Visibility = Visibility.Collapsed;
                 }
 
-                this.ReadyCamera();
+                if (this.isCamera)
+                {
+                    this.ReadyCamera();
+                }
                 return;
             }
 
