@@ -10,14 +10,11 @@ namespace CamTile
     using System;
     using System.Collections.Specialized;
     using System.ComponentModel;
-    using System.IO;
     using System.Text;
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
     using System.Windows.Input;
-    using System.Windows.Interop;
     using System.Windows.Media;
     using Evritra.SimpleTap.AddOns;
     using CommLibs.Camera;
