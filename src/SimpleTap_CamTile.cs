@@ -44,24 +44,14 @@ namespace CamTile
         /// </summary>
         public CamTileUI()
         {
-            try
-            {
-                // Required to initialize variables
-                InitializeComponent();
+            // Required to initialize variables
+            InitializeComponent();
 
-                // The root is sized to the primary screen height. The two half-star rows below
-                // then split it evenly between the preview and the buttons.
-                System.Drawing.Rectangle currentScreenSize = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-                this.LayoutRoot.Height = currentScreenSize.Height;
-
-                // initialize the height of drug down logo grid
-                this.rowDefinition1.Height = new GridLength(0.5, GridUnitType.Star);
-                this.rowDefinition2.Height = new GridLength(0.5, GridUnitType.Star);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            // The root is sized to the primary screen height. The two half-star rows below
+            // then split it evenly between the preview and the buttons.
+            this.LayoutRoot.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
+            this.rowDefinition1.Height = new GridLength(0.5, GridUnitType.Star);
+            this.rowDefinition2.Height = new GridLength(0.5, GridUnitType.Star);
         }
 
         #region start camera
