@@ -30,7 +30,7 @@ namespace CamTile
         private const uint OFF = 0u;
         private readonly BackgroundWorker camWorker = new BackgroundWorker();
         private readonly CamMute camMute = new CamMute();
-        private string initialNo = "0000";
+        private string shownPictureNo = "0000";
         private readonly CamMirror camMirror = new CamMirror();
         private readonly NlsData nls = new NlsData();
         private readonly CamMode camMode = new CamMode();
@@ -156,11 +156,10 @@ namespace CamTile
             // For a 640 x 480 registration this is 640 * 480 * 4 + 100 = 1,228,900.
             int dataSize = (int)(CamBitmap.GetIns().GetRegWidth() * CamBitmap.GetIns().GetRegHeight()) * 4 + 100;
             this.pictureNo = CamBitmap.GetIns().SaveMyPicture(dataSize);
-            string sOldText = this.MyPictureLink.Text;
-            // initialNo holds the number currently shown, so the next snapshot replaces it. It
+            // shownPictureNo holds the number currently shown, so the next snapshot replaces it. It
             // starts as "0000" to match the placeholder text in the XAML.
-            string sNewText = sOldText.Replace(this.initialNo, this.pictureNo);
-            this.initialNo = this.pictureNo;
+            string sNewText = this.MyPictureLink.Text.Replace(this.shownPictureNo, this.pictureNo);
+            this.shownPictureNo = this.pictureNo;
 
             this.MyPictureLink.Text = sNewText;
             // The link takes the control's own Visibility, so it appears once a snapshot has been
